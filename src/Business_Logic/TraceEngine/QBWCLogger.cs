@@ -137,7 +137,7 @@ namespace Logger
 
         public void SetProductVersion(string version)
         {
-            mProductVersion = version; ;
+            mProductVersion = version;
         }
 
         public void setAppName(string appname)
