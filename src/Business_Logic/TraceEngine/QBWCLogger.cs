@@ -198,7 +198,7 @@ namespace Logger
 
         private string readQBWCGuid()
         {
-            string myVal = "";
+            string qbwcGuid = "";
 
             try
             {
@@ -207,15 +207,15 @@ namespace Logger
 
                 if (oKey != null)
                 {
-                    var myVal2 = oKey.GetValue(QBWCLogger.QBWC_GUID_KEYNAME);
-                    if (myVal2 == null)
+                    var storedGuid = oKey.GetValue(QBWCLogger.QBWC_GUID_KEYNAME);
+                    if (storedGuid == null)
                     {
-                        myVal = Guid.NewGuid().ToString();
-                        oKey.SetValue(QBWCLogger.QBWC_GUID_KEYNAME, myVal);
+                        qbwcGuid = Guid.NewGuid().ToString();
+                        oKey.SetValue(QBWCLogger.QBWC_GUID_KEYNAME, qbwcGuid);
                     }
                     else
                     {
-                        myVal = myVal2.ToString();
+                        qbwcGuid = storedGuid.ToString();
                     }
                     oKey.Close();
                 }
@@ -227,7 +227,7 @@ namespace Logger
                 ; //can't do anything if things go wrong
             }
 
-            return myVal;
+            return qbwcGuid;
         }
         #endregion
 
